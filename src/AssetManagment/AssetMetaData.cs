@@ -1,0 +1,11 @@
+using System;
+
+namespace WorldBuilder.AssetManagment
+{
+    [Serializable]
+    public class AssetMetaData
+    {
+        public Guid Id;
+        public AssetTypes AssetType;
+    }
+}

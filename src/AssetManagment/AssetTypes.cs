@@ -1,0 +1,13 @@
+namespace WorldBuilder.AssetManagment
+{
+    public enum AssetTypes
+    {
+        Object,
+        Image,
+        Audio,
+        Video,
+        Text,
+        Skybox,
+        Material
+    }
+}

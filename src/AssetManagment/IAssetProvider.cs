@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace WorldBuilder.AssetManagment
+{
+    public interface IAssetProvider
+    {
+        List<Asset> GetAssets();
+    }
+}

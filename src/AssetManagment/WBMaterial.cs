@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace WorldBuilder.AssetManagment
+{
+    public class WBMaterial : ScriptableObject
+    {
+        public Material Material;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Daltavio.VRWeb.Core.Avatar
+{
+    public class AvatarController : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace WorldBuilder.Core
+{
+    public class DeserializationReferenceProvider : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace WorldBuilderModelImport
+{
+    public class SubMesh
+    {
+        public int[] Indices;
+        public Material Material;
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace WorldBuilder.Plugins.Serialization
+{
+    public class AssetExportList
+    {
+        [JsonProperty]
+        public List<AssetExport> Assets = new List<AssetExport>();
+    }
+}

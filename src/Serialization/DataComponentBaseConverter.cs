@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+using WorldBuilder.Core.Components;
+
+namespace Scripts.Serialization
+{
+    // Writes a data component as its "$type" and its [JsonProperty] members; reads it back as a detached component.
+    public class DataComponentBaseConverter : JsonConverter
+    {
+        private const string TYPE_PROPERTY = "$type";
+
+        public override bool CanConvert(Type objectType)
+        {
+            return typeof(DataComponentBase).IsAssignableFrom(objectType);
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            var type = value.GetType();
+            var contract = (JsonObjectContract)serializer.ContractResolver.ResolveContract(type);
+
+            writer.WriteStartObject();
+            writer.WritePropertyName(TYPE_PROPERTY);
+            writer.WriteValue(type.FullName + ", " + type.Assembly.GetName().Name);
+            foreach (var property in contract.Properties.Where(p =>
+                         p.AttributeProvider.GetAttributes(typeof(JsonPropertyAttribute), false).Any()))
+            {
+                writer.WritePropertyName(property.PropertyName);
+                serializer.Serialize(writer, property.ValueProvider.GetValue(value));
+            }
+            writer.WriteEndObject();
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            var jObject = JObject.Load(reader);
+            var type = Type.GetType((string)jObject[TYPE_PROPERTY], true);
+            jObject.Remove(TYPE_PROPERTY);
+
+            var component = Activator.CreateInstance(type);
+            serializer.Populate(jObject.CreateReader(), component);
+            return component;
+        }
+    }
+}
