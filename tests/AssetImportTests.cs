@@ -16,7 +16,7 @@ namespace Tests
     {
         private readonly AssetImport m_Importer = new AssetImport();
 
-        private static MemoryStream Png(int width, int height, Func<int, int, SKColor> colorAt)
+        internal static MemoryStream Png(int width, int height, Func<int, int, SKColor> colorAt)
         {
             using var bitmap = new SKBitmap(width, height);
             for (int y = 0; y < height; y++)

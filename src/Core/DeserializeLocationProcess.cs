@@ -22,6 +22,7 @@ namespace WorldBuilder.Core
         private bool m_LoadActiveScene;
 
         public StartPointData StartPointData => m_StartPointData; 
+        public LocationData LocationData => m_LocationDataResult;
         private StartPointData m_StartPointData;
         private LocationData m_LocationDataResult;
         

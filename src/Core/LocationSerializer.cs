@@ -414,6 +414,38 @@ namespace WorldBuilder.Core
 
         public IEnumerator SerializeLocation(LocationData locationData, string locationFilePath, string assetExportListFilePath, bool withAssets, string assetArchiveFilePath)
         {
+            var gameObjects = ObjectManager.Instance.Objects.Select(objectIdentifier => objectIdentifier.gameObject).ToList();
+            var exportEntities = GenerateExportEntityList(gameObjects);
+            foreach (var exportEntity in exportEntities)
+            {
+                foreach (var dataComponent in exportEntity.GetDataComponents())
+                {
+                    dataComponent.BeforeSerialization();
+                }
+            }
+
+            var jsonSerializerSettings = CreateJsonSerializerSettings();
+            WriteObjectAsJsonIntoFile(locationFilePath, exportEntities, jsonSerializerSettings);
+
+            // the loaders look the skybox up among the exported assets
+            var assetIds = GenerateAssetIdHashSet(exportEntities);
+            if (!string.IsNullOrEmpty(locationData.SkyboxAssetId))
+            {
+                assetIds.Add(locationData.SkyboxAssetId);
+            }
+
+            var assetExportList = GenerateAssetExportList(assetIds);
+            WriteObjectAsJsonIntoFile(assetExportListFilePath, assetExportList, jsonSerializerSettings);
+
+            if (withAssets)
+            {
+                File.Delete(assetArchiveFilePath);
+                using (var zipArchive = ZipFile.Open(assetArchiveFilePath, ZipArchiveMode.Create))
+                {
+                    AddAssetsToLocationFile(assetExportList, zipArchive);
+                }
+            }
+
             yield break;
         }
 

@@ -14,13 +14,13 @@ namespace WorldBuilder.Core.Components
         [JsonProperty]
         public bool IsExposedChildren;
 
-        [JsonProperty]
+        [JsonProperty("LocalPosition")]
         private Vector3 m_LocalPosition;
 
-        [JsonProperty]
+        [JsonProperty("LocalRotation")]
         private Vector3 m_LocalRotation;
 
-        [JsonProperty]
+        [JsonProperty("LocalScale")]
         private Vector3 m_LocalScale = Vector3.one;
 
         private void Awake()
