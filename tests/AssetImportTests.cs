@@ -51,9 +51,9 @@ namespace Tests
         }
 
         [Fact]
-        public void ImportsEveryFrameOfAnimatedWebpWithItsStartTime()
+        public void ImportsEveryFrameOfAnimatedWebpWithItsStartTimeAndStillWebpAsOneFrame()
         {
-            // 3x3 pixels: red for 100 ms, then blue for 250 ms
+            // 4x4 pixels: red for 100 ms, then blue for 250 ms; the still one is red
             var webp = Convert.FromBase64String("UklGRoQAAABXRUJQVlA4WAoAAAACAAAAAwAAAwAAQU5JTQYAAAD/////AABBTk1GKAAAAAAAAAAAAAMAAAMAAGQAAAJWUDhMDwAAAC8DwAAABxD9j/4HIqL/AQBBTk1GKAAAAAAAAAAAAAMAAAMAAPoAAABWUDhMDwAAAC8DwAAABxDR//4HIqL/AQA=");
 
             var frames = m_Importer.ImportImage(new MemoryStream(webp), "anim.webp");
@@ -61,6 +61,8 @@ namespace Tests
             Assert.Equal(new[] { 0, 100 }, frames.Select(f => f.TimeStampMS));
             Assert.Equal(new Color(1, 0, 0), frames[0].Texture.GetPixel(1, 1));
             Assert.Equal(new Color(0, 0, 1), frames[1].Texture.GetPixel(1, 1));
+            var still = Convert.FromBase64String("UklGRhwAAABXRUJQVlA4TA8AAAAvA8AAAAcQ/Y/+ByKi/wEA");
+            Assert.Equal(-1, Assert.Single(m_Importer.ImportImage(new MemoryStream(still), "still.webp")).TimeStampMS);
         }
 
         [Fact]
