@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    public class LocationTests
+    public class LocationTests : IDisposable
     {
         private readonly string m_Directory = Directory.CreateTempSubdirectory("location-test-").FullName;
         private readonly Guid m_BoxId = Guid.NewGuid(), m_SkyId = Guid.NewGuid();
@@ -31,6 +31,11 @@ namespace Tests
             WritePackage(Path.Combine(library, "sky.zip"), m_SkyId, AssetTypes.Skybox, "sky.png",
                 AssetImportTests.Png(4, 3, (x, y) => SKColors.Teal).ToArray());
             AssetDatabase.Instance.AddProvider(new LocalAssetsProvider(library));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_Directory, true);
         }
 
         private static void ClearScene()
