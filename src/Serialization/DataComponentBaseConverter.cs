@@ -1,8 +1,8 @@
 using System;
-using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
+using WorldBuilder.Core;
 using WorldBuilder.Core.Components;
 
 namespace Scripts.Serialization
@@ -11,6 +11,7 @@ namespace Scripts.Serialization
     public class DataComponentBaseConverter : JsonConverter
     {
         private const string TYPE_PROPERTY = "$type";
+        private static readonly JsonPropertyOnlyContractResolver s_ContractResolver = new JsonPropertyOnlyContractResolver();
 
         public override bool CanConvert(Type objectType)
         {
@@ -20,13 +21,12 @@ namespace Scripts.Serialization
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             var type = value.GetType();
-            var contract = (JsonObjectContract)serializer.ContractResolver.ResolveContract(type);
+            var contract = (JsonObjectContract)s_ContractResolver.ResolveContract(type);
 
             writer.WriteStartObject();
             writer.WritePropertyName(TYPE_PROPERTY);
             writer.WriteValue(type.FullName + ", " + type.Assembly.GetName().Name);
-            foreach (var property in contract.Properties.Where(p =>
-                         p.AttributeProvider.GetAttributes(typeof(JsonPropertyAttribute), false).Any()))
+            foreach (var property in contract.Properties)
             {
                 writer.WritePropertyName(property.PropertyName);
                 serializer.Serialize(writer, property.ValueProvider.GetValue(value));
