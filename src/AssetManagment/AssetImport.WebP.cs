@@ -28,9 +28,19 @@ namespace WorldBuilder.AssetManagment
                     codec.GetPixels(info, bitmap.GetPixels(), new SKCodecOptions(i, requiredFrame));
                     bitmaps.Add(bitmap);
 
-                    var texture = new Texture2D(1, 1);
-                    using (var png = bitmap.Encode(SKEncodedImageFormat.Png, 100))
-                        texture.LoadImage(png.ToArray());
+                    // Unity keeps the bottom row first
+                    var pixels = new Color[info.Width * info.Height];
+                    for (int y = 0; y < info.Height; y++)
+                    {
+                        for (int x = 0; x < info.Width; x++)
+                        {
+                            var color = bitmap.GetPixel(x, info.Height - 1 - y);
+                            pixels[y * info.Width + x] = new Color(color.Red / 255f, color.Green / 255f, color.Blue / 255f, color.Alpha / 255f);
+                        }
+                    }
+                    var texture = new Texture2D(info.Width, info.Height);
+                    texture.SetPixels(pixels);
+                    texture.Apply();
                     textureList.Add(new TextureFrame { Texture = texture, TimeStampMS = codec.FrameCount > 1 ? timeStampMS : -1 });
 
                     if (i < frameInfos.Length)
