@@ -114,7 +114,7 @@ namespace Tests
             }
 
             Assert.Equal(new byte[] { 82, 73, 70, 70 }, clip.bytes);
-            Assert.Equal((0, 1), (calls, errors));
+            Assert.Equal((1, 1), (calls, errors));
         }
 
         private static void Run(IEnumerator routine)

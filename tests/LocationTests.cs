@@ -71,7 +71,7 @@ namespace Tests
             var house = AddObject("House", null, new Vector3(1, 2, 3), new Vector3(0, 90, 0), new Vector3(2, 2, 2));
             house.gameObject.AddComponent<VisualObjectData>().AssetGuid = m_BoxId.ToString();
             AddObject("Door", house.transform, new Vector3(0, 1, 0), new Vector3(10, 20, 30), Vector3.one);
-            locationData.SkyboxAssetId = m_SkyId.ToString();
+            locationData.SkyboxAssetId ??= m_SkyId.ToString();
             locationData.SunData.Rotation = new Vector3(50, 30, 0);
 
             var files = new[] { locationData.LocationFile, locationData.AssetExportListFile, locationData.AssetArchiveFile }
@@ -154,6 +154,42 @@ namespace Tests
 
             AssertLoaded(process);
             Assert.Equal(new Vector3(5, 0, -5), Object.FindObjectOfType<StartPointComponent>().transform.position);
+        }
+
+        [Fact]
+        public void LoadsObjectsOfLocationWhoseSkyboxIsNotInAssetDatabase()
+        {
+            var locationData = new WorldBuilder.Serialization.Location(m_Directory, "Harbour").LocationData;
+            locationData.SkyboxAssetId = Guid.NewGuid().ToString();
+            var archivePath = SaveLocation(locationData);
+
+            foreach (var withAssets in new[] { false, true })
+            {
+                Load(archivePath, withAssets);
+                Assert.Equal(2, Object.FindObjectsOfType<ObjectIdentifierData>().Length);
+                Assert.Null(RenderSettings.skybox);
+            }
+        }
+
+        public class Probe
+        {
+            public static int Created;
+            public Probe() => Created++;
+        }
+
+        [Fact]
+        public void RefusesLocationFileWhoseComponentIsNoDataComponent()
+        {
+            var locationData = new WorldBuilder.Serialization.Location(m_Directory, "Harbour").LocationData;
+            SaveLocation(locationData);
+            var locationFile = Path.Combine(m_Directory, locationData.LocationFile);
+            File.WriteAllText(locationFile, File.ReadAllText(locationFile)
+                .Replace(typeof(VisualObjectData).FullName + ", Assembly-CSharp", typeof(Probe).AssemblyQualifiedName));
+
+            var load = LocationSerializer.Instance.DeserializeLocationWithoutAssets(locationData, locationFile);
+
+            Assert.Throws<JsonSerializationException>(() => load.MoveNext());
+            Assert.Equal(0, Probe.Created);
         }
 
         [Fact]

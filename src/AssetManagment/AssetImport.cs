@@ -49,7 +49,7 @@ namespace WorldBuilder.AssetManagment
 
         public static List<TextureFrame> ImportImageStatic(Stream stream, string path)
         {
-            switch (Path.GetExtension(path).ToUpper().Remove(0, 1 /* removes the dot */))
+            switch (Path.GetExtension(path).ToUpper().TrimStart('.'))
             {
                 case "HDR":
                     return LoadHDRImage(stream);
@@ -72,22 +72,23 @@ namespace WorldBuilder.AssetManagment
             AudioType audioType;
             if (filename.ToLower().EndsWith(".wav"))
             {
-                tempFilePath = Path.Combine(Application.temporaryCachePath, "tempaudio.wav");
+                tempFilePath = Path.Combine(Application.temporaryCachePath, "tempaudio" + Guid.NewGuid() + ".wav");
                 audioType = AudioType.WAV;
             }
             else if (filename.ToLower().EndsWith(".mp3"))
             {
-                tempFilePath = Path.Combine(Application.temporaryCachePath, "tempaudio.mp3");
+                tempFilePath = Path.Combine(Application.temporaryCachePath, "tempaudio" + Guid.NewGuid() + ".mp3");
                 audioType = AudioType.MPEG;
             }
             else if (filename.ToLower().EndsWith(".ogg"))
             {
-                tempFilePath = Path.Combine(Application.temporaryCachePath, "tempaudio.ogg");
+                tempFilePath = Path.Combine(Application.temporaryCachePath, "tempaudio" + Guid.NewGuid() + ".ogg");
                 audioType = AudioType.OGGVORBIS;
             }
             else
             {
                 Debug.LogError("Couldn't import audio file " + filename);
+                callback.Invoke(null);
                 yield break;
             }
 
@@ -133,6 +134,8 @@ namespace WorldBuilder.AssetManagment
         public Material ImportCubemapMaterial(Stream stream, string path)
         {
             var textureFrames = ImportImage(stream, path);
+            if (textureFrames == null)
+                return null;
             var extension = Path.GetExtension(path).ToUpper().Remove(0, 1 /* removes the dot */);
             
             if (extension == "HDR")
@@ -151,6 +154,7 @@ namespace WorldBuilder.AssetManagment
             JsonSerializerSettings settings = new JsonSerializerSettings();
 
             settings.TypeNameHandling = TypeNameHandling.Auto;
+            settings.SerializationBinder = new ProjectTypesBinder();
 
             settings.Converters.Add(new WBMaterialConverter());
             settings.Converters.Add(new MaterialConverter());
@@ -410,7 +414,7 @@ namespace WorldBuilder.AssetManagment
         
         static Cubemap ConvertEquirectangularToCubemap(Texture2D equirectangularTexture, int cubemapSize)
         {
-            Cubemap cubemap = new Cubemap(cubemapSize, TextureFormat.RGB24, false);
+            Cubemap cubemap = new Cubemap(cubemapSize, TextureFormat.RGBAFloat, false);
 
             for (int i = 0; i < 6; i++)
             {

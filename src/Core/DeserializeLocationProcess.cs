@@ -107,11 +107,11 @@ namespace WorldBuilder.Core
                 {
                     var locationFileEntry = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.LocationFile, StringComparison.OrdinalIgnoreCase));
                     string locationFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.LocationFile);
-                    locationFileEntry.ExtractToFile(locationFilePath, overwrite: true);
+                    locationFileEntry?.ExtractToFile(locationFilePath, overwrite: true);
 
                     var assetListFileEntry = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.AssetExportListFile, StringComparison.OrdinalIgnoreCase));
                     string assetListFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.AssetExportListFile);
-                    assetListFileEntry.ExtractToFile(assetListFilePath, overwrite: true);
+                    assetListFileEntry?.ExtractToFile(assetListFilePath, overwrite: true);
                     
                     var locationLogicFile = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.LocationLogicFile, StringComparison.OrdinalIgnoreCase));
                     string locationLogicFilePath = "";
@@ -126,7 +126,7 @@ namespace WorldBuilder.Core
 
                     var assetArchiveFileEntry = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.AssetArchiveFile, StringComparison.OrdinalIgnoreCase));
                     string zipFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.AssetArchiveFile);
-                    assetArchiveFileEntry.ExtractToFile(zipFilePath, overwrite: true);
+                    assetArchiveFileEntry?.ExtractToFile(zipFilePath, overwrite: true);
 
                     yield return LocationSerializer.Instance.DeserializeLocationWithAssets(locationData, locationFilePath, locationLogicFilePath, assetListFilePath, zipFilePath, Application.dataPath);
 
@@ -175,6 +175,7 @@ namespace WorldBuilder.Core
             JsonSerializerSettings serializerSettings = new JsonSerializerSettings()
             {
                 TypeNameHandling = TypeNameHandling.Auto,
+                SerializationBinder = new ProjectTypesBinder(),
                 ObjectCreationHandling = ObjectCreationHandling.Auto,
                 ContractResolver = new JsonPropertyOnlyContractResolver(),
                 Formatting = Formatting.Indented

@@ -69,9 +69,6 @@ namespace WorldBuilder.Core
 
         public IEnumerator DeserializeLocationWithAssets(LocationData locationData, string locationFilePath, string locationLogicFilePath, string assetExportListFilePath, string assetArchiveFilePath, string videoExtractionDirectory)
         {
-            var oldGravity = Physics.gravity;
-            Physics.gravity = Vector3.zero;
-
             var avatarController = GameObject.FindAnyObjectByType<AvatarController>();
 
             if (!File.Exists(locationFilePath))
@@ -90,11 +87,14 @@ namespace WorldBuilder.Core
                 yield break;
             }
 
+            var oldGravity = Physics.gravity;
+            Physics.gravity = Vector3.zero;
+
             var gameObject = new GameObject("ObjectManager");
             var objectManager = gameObject.AddComponent<ObjectManager>();
 
             var assetExportListLine = File.ReadAllText(assetExportListFilePath);
-            var jsonSerializerSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+            var jsonSerializerSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProjectTypesBinder() };
             jsonSerializerSettings.Converters.Add(new Float3Converter());
             jsonSerializerSettings.Converters.Add(new ColorConverter());
             jsonSerializerSettings.Converters.Add(new Vector4Converter());
@@ -219,7 +219,7 @@ namespace WorldBuilder.Core
 
             if (!string.IsNullOrEmpty(locationData.SkyboxAssetId))
             {
-                RenderSettings.skybox = assets[locationData.SkyboxAssetId].Object as Material;
+                RenderSettings.skybox = assets.GetValueOrDefault(locationData.SkyboxAssetId)?.Object as Material;
             }
 
             FindAnyObjectByType<SunComponent>()?.ApplyLocationSunData(locationData.SunData);
@@ -227,7 +227,7 @@ namespace WorldBuilder.Core
             DataComponentBase.SetLoadShallowAssets(true);
             DataComponentBase.SetShallowAssets(assets);
             var locationFileLine = File.ReadAllText(locationFilePath);
-            var jsonSerializerSettings2 = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+            var jsonSerializerSettings2 = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProjectTypesBinder() };
             jsonSerializerSettings2.Converters.Add(new Float3Converter());
             jsonSerializerSettings2.Converters.Add(new ColorConverter());
             jsonSerializerSettings2.Converters.Add(new Vector4Converter());
@@ -319,7 +319,7 @@ namespace WorldBuilder.Core
             var locationFileLine = File.ReadAllText(locationFilePath);
 
             var jsonString = locationFileLine;
-            var jsonSerializerSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+            var jsonSerializerSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProjectTypesBinder() };
             jsonSerializerSettings.Converters.Add(new Float3Converter());
             jsonSerializerSettings.Converters.Add(new ColorConverter());
             jsonSerializerSettings.Converters.Add(new Vector4Converter());
@@ -332,12 +332,12 @@ namespace WorldBuilder.Core
             if (!string.IsNullOrEmpty(locationData.SkyboxAssetId))
             {
                 var skyboxAsset = AssetDatabase.Instance.Search(Guid.Parse(locationData.SkyboxAssetId));
-                if(!skyboxAsset.IsLoaded) { 
+                if(skyboxAsset != null && !skyboxAsset.IsLoaded) { 
                     skyboxAsset.Load();
 
                     yield return new WaitUntil(()=> skyboxAsset.IsLoaded);
                 }
-                RenderSettings.skybox = skyboxAsset.GetObject() as Material;
+                RenderSettings.skybox = skyboxAsset?.GetObject() as Material;
             }
 
             FindAnyObjectByType<SunComponent>()?.ApplyLocationSunData(locationData.SunData);

@@ -38,6 +38,10 @@ namespace Scripts.Serialization
         {
             var jObject = JObject.Load(reader);
             var type = Type.GetType((string)jObject[TYPE_PROPERTY], true);
+            if (!objectType.IsAssignableFrom(type))
+            {
+                throw new JsonSerializationException("Type is not a " + objectType.Name + ": " + type);
+            }
             jObject.Remove(TYPE_PROPERTY);
 
             var component = Activator.CreateInstance(type);
