@@ -39,17 +39,17 @@ namespace WorldBuilder.Core
             yield return new WaitForSecondsRealtime(2);
             if (m_LoadActiveScene)
             {
-                var scneObject = SceneManager.GetSceneByName("LocationScene");
-                if (scneObject.IsValid() && scneObject.isLoaded)
-                    yield return SceneManager.UnloadSceneAsync(scneObject);
+                var scene = SceneManager.GetSceneByName("LocationScene");
+                if (scene.IsValid() && scene.isLoaded)
+                    yield return SceneManager.UnloadSceneAsync(scene);
                 ChangeProgress(0.1f);
                 var sceneLoadOp = SceneManager.LoadSceneAsync("LocationScene", LoadSceneMode.Additive);
                 sceneLoadOp.allowSceneActivation = true;
                 yield return sceneLoadOp;
                 ChangeProgress(0.2f);
                 
-                scneObject = SceneManager.GetSceneByName("LocationScene");
-                SceneManager.SetActiveScene(scneObject);
+                scene = SceneManager.GetSceneByName("LocationScene");
+                SceneManager.SetActiveScene(scene);
             }
             ChangeProgress(0.3f);
 
@@ -58,24 +58,24 @@ namespace WorldBuilder.Core
             using (var zipArchive = ZipFile.OpenRead(m_Path))
             {
                 LocationData locationData = null;
-                var locationInfo = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals("LocationData.json", StringComparison.OrdinalIgnoreCase));
-                if (locationInfo == null)
+                var locationDataEntry = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals("LocationData.json", StringComparison.OrdinalIgnoreCase));
+                if (locationDataEntry == null)
                 {
                     Debug.LogWarning("Location data JSON file not found. Creating new location data!");
-                    var nameWithOutExtension =  Path.GetDirectoryName(m_Path);
-                    var destinationDirectory = Path.GetFileNameWithoutExtension(m_Path);
-                    var location = new Location(nameWithOutExtension, destinationDirectory);
+                    var directory =  Path.GetDirectoryName(m_Path);
+                    var nameWithoutExtension = Path.GetFileNameWithoutExtension(m_Path);
+                    var location = new Location(directory, nameWithoutExtension);
                     locationData = location.LocationData;
                 }
                 else
                 {
-                    string result;
-                    using (var reader = new StreamReader(locationInfo.Open()))
+                    string locationDataJson;
+                    using (var reader = new StreamReader(locationDataEntry.Open()))
                     {
-                        result = reader.ReadToEnd();
+                        locationDataJson = reader.ReadToEnd();
                     }
 
-                    locationData = JsonConvert.DeserializeObject<LocationData>(result, CreateJsonSerializerSettings());
+                    locationData = JsonConvert.DeserializeObject<LocationData>(locationDataJson, CreateJsonSerializerSettings());
                     if (locationData.LocationFile == null)
                     {
                         // Location is empty. 
@@ -113,29 +113,29 @@ namespace WorldBuilder.Core
                     string assetListFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.AssetExportListFile);
                     assetListFileEntry?.ExtractToFile(assetListFilePath, overwrite: true);
                     
-                    var locationLogicFile = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.LocationLogicFile, StringComparison.OrdinalIgnoreCase));
+                    var locationLogicFileEntry = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.LocationLogicFile, StringComparison.OrdinalIgnoreCase));
                     string locationLogicFilePath = "";
                     if (locationData.LocationLogicFile != null)
                     {
                         locationLogicFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.LocationLogicFile);
                     }
-                    if (locationLogicFile != null)
+                    if (locationLogicFileEntry != null)
                     {
-                        locationLogicFile.ExtractToFile(locationLogicFilePath, overwrite: true);
+                        locationLogicFileEntry.ExtractToFile(locationLogicFilePath, overwrite: true);
                     }
 
                     var assetArchiveFileEntry = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.AssetArchiveFile, StringComparison.OrdinalIgnoreCase));
-                    string zipFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.AssetArchiveFile);
-                    assetArchiveFileEntry?.ExtractToFile(zipFilePath, overwrite: true);
+                    string assetArchiveFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.AssetArchiveFile);
+                    assetArchiveFileEntry?.ExtractToFile(assetArchiveFilePath, overwrite: true);
 
-                    yield return LocationSerializer.Instance.DeserializeLocationWithAssets(locationData, locationFilePath, locationLogicFilePath, assetListFilePath, zipFilePath, Application.dataPath);
+                    yield return LocationSerializer.Instance.DeserializeLocationWithAssets(locationData, locationFilePath, locationLogicFilePath, assetListFilePath, assetArchiveFilePath, Application.dataPath);
 
                     File.Delete(locationFilePath);
 
-                    if (locationLogicFile != null) File.Delete(locationLogicFilePath);
+                    if (locationLogicFileEntry != null) File.Delete(locationLogicFilePath);
                     
                     File.Delete(assetListFilePath);
-                    File.Delete(zipFilePath);
+                    File.Delete(assetArchiveFilePath);
                 }
                 #endregion
                 
@@ -144,17 +144,17 @@ namespace WorldBuilder.Core
                 else
                 {
                     var locationFileEntry = zipArchive.Entries.FirstOrDefault(entry => entry.Name.Equals(locationData.LocationFile, StringComparison.OrdinalIgnoreCase));
-                    var zipFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.LocationFile);
+                    var locationFilePath = CombineWithinDirectory(temporaryDirectoryPath, locationData.LocationFile);
                     if (locationFileEntry == null)
                     {
                         yield break;
                     }
 
-                    locationFileEntry.ExtractToFile(zipFilePath, overwrite: true);
+                    locationFileEntry.ExtractToFile(locationFilePath, overwrite: true);
                     
-                    yield return LocationSerializer.Instance.DeserializeLocationWithoutAssets(locationData, zipFilePath);
+                    yield return LocationSerializer.Instance.DeserializeLocationWithoutAssets(locationData, locationFilePath);
 
-                    File.Delete(zipFilePath);
+                    File.Delete(locationFilePath);
                 }
                 #endregion
             }
