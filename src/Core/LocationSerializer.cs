@@ -93,14 +93,14 @@ namespace WorldBuilder.Core
             var gameObject = new GameObject("ObjectManager");
             var objectManager = gameObject.AddComponent<ObjectManager>();
 
-            var assetExportListLine = File.ReadAllText(assetExportListFilePath);
+            var assetExportListJson = File.ReadAllText(assetExportListFilePath);
             var jsonSerializerSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProjectTypesBinder() };
             jsonSerializerSettings.Converters.Add(new Float3Converter());
             jsonSerializerSettings.Converters.Add(new ColorConverter());
             jsonSerializerSettings.Converters.Add(new Vector4Converter());
             jsonSerializerSettings.Converters.Add(new Vector3Converter());
             jsonSerializerSettings.Converters.Add(new DataComponentBaseConverter());
-            var assetExportList = JsonConvert.DeserializeObject<AssetExportList>(assetExportListLine, jsonSerializerSettings);
+            var assetExportList = JsonConvert.DeserializeObject<AssetExportList>(assetExportListJson, jsonSerializerSettings);
 
             var shallowAssets = new List<ShallowAsset>();
             foreach (var assetExport in assetExportList.Assets)
@@ -131,11 +131,11 @@ namespace WorldBuilder.Core
 
             var builtInAssetsJson = Resources.Load<TextAsset>("BuiltInAssets/BuiltInAssets").text;
             var builtInAssets = JsonConvert.DeserializeObject<AssetList>(builtInAssetsJson);
-            var builtInAssetIds = new List<AssetMetaData>();
+            var builtInAssetMetaDataList = new List<AssetMetaData>();
 
             foreach (var asset in builtInAssets.m_Assets)
             {
-                builtInAssetIds.Add(asset);
+                builtInAssetMetaDataList.Add(asset);
             }
             var referenceProvider = FindObjectOfType<DeserializationReferenceProvider>();
 
@@ -147,25 +147,25 @@ namespace WorldBuilder.Core
             foreach (var shallowAsset in shallowAssets)
             {
                 bool isBuiltInAsset = false;
-                AssetMetaData builtInAssetId = null;
-                foreach (var builtInAsset in builtInAssetIds)
+                AssetMetaData builtInAssetMetaData = null;
+                foreach (var builtInAsset in builtInAssetMetaDataList)
                 {
                     if (builtInAsset.Id.ToString() == shallowAsset.Guid)
                     {
                         isBuiltInAsset = true;
-                        builtInAssetId = builtInAsset;
+                        builtInAssetMetaData = builtInAsset;
 
                         break;
                     }
                 }
                 if (isBuiltInAsset)
                 {
-                    var loadAssetFromMemoryStreamProcess = new LoadBuiltInAssetProcess(builtInAssetId);
-                    loadAssetFromMemoryStreamProcess.Start();
+                    var loadBuiltInAssetProcess = new LoadBuiltInAssetProcess(builtInAssetMetaData);
+                    loadBuiltInAssetProcess.Start();
 
-                    yield return new WaitUntil(() => loadAssetFromMemoryStreamProcess.IsFinished());
+                    yield return new WaitUntil(() => loadBuiltInAssetProcess.IsFinished());
 
-                    shallowAsset.Object = loadAssetFromMemoryStreamProcess.LoadedObject;
+                    shallowAsset.Object = loadBuiltInAssetProcess.LoadedObject;
 
                     if (shallowAsset.AssetType == AssetTypes.Object)
                     {
@@ -226,14 +226,14 @@ namespace WorldBuilder.Core
 
             DataComponentBase.SetLoadShallowAssets(true);
             DataComponentBase.SetShallowAssets(assets);
-            var locationFileLine = File.ReadAllText(locationFilePath);
-            var jsonSerializerSettings2 = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProjectTypesBinder() };
-            jsonSerializerSettings2.Converters.Add(new Float3Converter());
-            jsonSerializerSettings2.Converters.Add(new ColorConverter());
-            jsonSerializerSettings2.Converters.Add(new Vector4Converter());
-            jsonSerializerSettings2.Converters.Add(new Vector3Converter());
-            jsonSerializerSettings2.Converters.Add(new DataComponentBaseConverter());
-            var results = JsonConvert.DeserializeObject<List<ExportEntity>>(locationFileLine, jsonSerializerSettings2);
+            var locationFileJson = File.ReadAllText(locationFilePath);
+            var locationJsonSerializerSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProjectTypesBinder() };
+            locationJsonSerializerSettings.Converters.Add(new Float3Converter());
+            locationJsonSerializerSettings.Converters.Add(new ColorConverter());
+            locationJsonSerializerSettings.Converters.Add(new Vector4Converter());
+            locationJsonSerializerSettings.Converters.Add(new Vector3Converter());
+            locationJsonSerializerSettings.Converters.Add(new DataComponentBaseConverter());
+            var results = JsonConvert.DeserializeObject<List<ExportEntity>>(locationFileJson, locationJsonSerializerSettings);
             foreach (var exportEntity in results)
             {
                 GameObject deserializedGameObject = null;
@@ -316,16 +316,15 @@ namespace WorldBuilder.Core
                 yield break;
             }
 
-            var locationFileLine = File.ReadAllText(locationFilePath);
+            var locationFileJson = File.ReadAllText(locationFilePath);
 
-            var jsonString = locationFileLine;
             var jsonSerializerSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProjectTypesBinder() };
             jsonSerializerSettings.Converters.Add(new Float3Converter());
             jsonSerializerSettings.Converters.Add(new ColorConverter());
             jsonSerializerSettings.Converters.Add(new Vector4Converter());
             jsonSerializerSettings.Converters.Add(new Vector3Converter());
             jsonSerializerSettings.Converters.Add(new DataComponentBaseConverter());
-            var results = JsonConvert.DeserializeObject<List<ExportEntity>>(jsonString, jsonSerializerSettings);
+            var results = JsonConvert.DeserializeObject<List<ExportEntity>>(locationFileJson, jsonSerializerSettings);
             DataComponentBase.SetLoadShallowAssets(false);
             DataComponentBase.SetShallowAssets(null);
 
