@@ -106,8 +106,7 @@ namespace WorldBuilder.AssetManagment
                 }
                 else
                 {
-                    AudioClip myClip = DownloadHandlerAudioClip.GetContent(www);
-                    callback.Invoke(myClip);
+                    callback.Invoke(DownloadHandlerAudioClip.GetContent(www));
                 }
             }
 
@@ -369,10 +368,10 @@ namespace WorldBuilder.AssetManagment
 
         private static void CenterMeshPivot(Transform obj)
         {
-            var mesh = obj.GetComponent<MeshFilter>();
-            if (mesh != null && mesh.mesh != null)
+            var meshFilter = obj.GetComponent<MeshFilter>();
+            if (meshFilter != null && meshFilter.mesh != null)
             {
-                var unityMesh = mesh.mesh;
+                var unityMesh = meshFilter.mesh;
                 var oldVertices = unityMesh.vertices;
                 var center = Vector3.zero;
 
