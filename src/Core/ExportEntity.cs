@@ -11,19 +11,19 @@ namespace WorldBuilder.Core
         private string m_EntityIdentifier;
     
         [JsonProperty("DataComponents")]
-        private List<WorldBuilder.Core.Components.DataComponentBase> m_DataComponents;
+        private List<DataComponentBase> m_DataComponents;
 
-        public ExportEntity(string entityIdentifier, List<WorldBuilder.Core.Components.DataComponentBase> mDataComponents)
+        public ExportEntity(string entityIdentifier, List<DataComponentBase> dataComponents)
         {
             m_EntityIdentifier = entityIdentifier;
-            m_DataComponents = mDataComponents;
+            m_DataComponents = dataComponents;
         }
 
         public string GetEntityIdentifier()
         {
             return m_EntityIdentifier;
         }
-        public List<WorldBuilder.Core.Components.DataComponentBase> GetDataComponents()
+        public List<DataComponentBase> GetDataComponents()
         {
             return m_DataComponents;
         }
